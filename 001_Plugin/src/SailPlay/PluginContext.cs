@@ -22,7 +22,8 @@ namespace Plugin.SailPlay
         public static void Initialize()
         {
             Operations = Resto.Front.Api.PluginContext.Operations;
-            var directory = Path.GetDirectoryName(typeof(PluginContext).Assembly.Location);
+            // CodeBase: where the plugin was loaded from, also when the host runs a shadow copy.
+            var directory = Path.GetDirectoryName(new Uri(typeof(PluginContext).Assembly.CodeBase).LocalPath);
             Settings = JsonConvert.DeserializeObject<Settings>(File.ReadAllText(Path.Combine(directory, SettingsFileName)));
         }
     }
