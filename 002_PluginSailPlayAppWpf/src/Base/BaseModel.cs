@@ -45,7 +45,7 @@ namespace Plugin.SailPlay.App.Wpf.Base
         }
 
         /// <summary>
-        /// Окно модели. Created on first use, so the model runs without WPF until a window is set.
+        /// Представление модели. Created on first use, so the model runs without WPF until a window is set.
         /// </summary>
         public ViewModel ViewModel => _viewModel ?? (_viewModel = new ViewModel());
 
