@@ -12,7 +12,7 @@ namespace FrontHost
     {
         public static void Main()
         {
-            var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SailPlay.settings.json")));
+            var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Plugin.SailPlay.PluginContext.SettingsFileName)));
             var host = new InMemoryHost().Attach();
             host.Products.Add(new Product { Id = (Guid)settings["PreferenceProductId"], Name = "Подарок", IsActive = true });
             var order = new InMemoryHost.Order();
